@@ -613,3 +613,466 @@ public class TbGRoleBaseAttribute
 }
 
 }
+
+namespace GameConfig
+{
+public class TbGRoleEquip
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleEquip> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleEquip> _dataList;
+    
+    public TbGRoleEquip(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleEquip>();
+        _dataList = new List<GameConfig.TB.TbGRoleEquip>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleEquip _v;
+            _v = GameConfig.TB.TbGRoleEquip.DeserializeTbGRoleEquip(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleEquip> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleEquip> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleEquip GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleEquip Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleEquip this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGRoleEquipLevel
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleEquipLevel> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleEquipLevel> _dataList;
+    
+    public TbGRoleEquipLevel(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleEquipLevel>();
+        _dataList = new List<GameConfig.TB.TbGRoleEquipLevel>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleEquipLevel _v;
+            _v = GameConfig.TB.TbGRoleEquipLevel.DeserializeTbGRoleEquipLevel(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleEquipLevel> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleEquipLevel> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleEquipLevel GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleEquipLevel Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleEquipLevel this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGRoleEquipQuality
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleEquipQuality> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleEquipQuality> _dataList;
+    
+    public TbGRoleEquipQuality(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleEquipQuality>();
+        _dataList = new List<GameConfig.TB.TbGRoleEquipQuality>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleEquipQuality _v;
+            _v = GameConfig.TB.TbGRoleEquipQuality.DeserializeTbGRoleEquipQuality(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleEquipQuality> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleEquipQuality> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleEquipQuality GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleEquipQuality Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleEquipQuality this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGRoleEquipType
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleEquipType> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleEquipType> _dataList;
+    
+    public TbGRoleEquipType(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleEquipType>();
+        _dataList = new List<GameConfig.TB.TbGRoleEquipType>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleEquipType _v;
+            _v = GameConfig.TB.TbGRoleEquipType.DeserializeTbGRoleEquipType(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleEquipType> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleEquipType> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleEquipType GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleEquipType Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleEquipType this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGRoleSkill
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleSkill> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleSkill> _dataList;
+    
+    public TbGRoleSkill(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleSkill>();
+        _dataList = new List<GameConfig.TB.TbGRoleSkill>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleSkill _v;
+            _v = GameConfig.TB.TbGRoleSkill.DeserializeTbGRoleSkill(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleSkill> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleSkill> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleSkill GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleSkill Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleSkill this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGRoleUpGrow
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleUpGrow> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleUpGrow> _dataList;
+    
+    public TbGRoleUpGrow(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleUpGrow>();
+        _dataList = new List<GameConfig.TB.TbGRoleUpGrow>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleUpGrow _v;
+            _v = GameConfig.TB.TbGRoleUpGrow.DeserializeTbGRoleUpGrow(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleUpGrow> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleUpGrow> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleUpGrow GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleUpGrow Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleUpGrow this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGRoleUpStar
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGRoleUpStar> _dataMap;
+    private readonly List<GameConfig.TB.TbGRoleUpStar> _dataList;
+    
+    public TbGRoleUpStar(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGRoleUpStar>();
+        _dataList = new List<GameConfig.TB.TbGRoleUpStar>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGRoleUpStar _v;
+            _v = GameConfig.TB.TbGRoleUpStar.DeserializeTbGRoleUpStar(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Grade, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGRoleUpStar> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGRoleUpStar> DataList => _dataList;
+
+    public GameConfig.TB.TbGRoleUpStar GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGRoleUpStar Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGRoleUpStar this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGShop
+{
+    private readonly List<GameConfig.TB.TbGShop> _dataList;
+    
+    public TbGShop(ByteBuf _buf)
+    {
+        _dataList = new List<GameConfig.TB.TbGShop>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGShop _v;
+            _v = GameConfig.TB.TbGShop.DeserializeTbGShop(_buf);
+            _dataList.Add(_v);
+        }
+    }
+
+    public List<GameConfig.TB.TbGShop> DataList => _dataList;
+
+    public GameConfig.TB.TbGShop Get(int index) => _dataList[index];
+    public GameConfig.TB.TbGShop this[int index] => _dataList[index];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGSysDungeon
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGSysDungeon> _dataMap;
+    private readonly List<GameConfig.TB.TbGSysDungeon> _dataList;
+    
+    public TbGSysDungeon(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGSysDungeon>();
+        _dataList = new List<GameConfig.TB.TbGSysDungeon>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGSysDungeon _v;
+            _v = GameConfig.TB.TbGSysDungeon.DeserializeTbGSysDungeon(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGSysDungeon> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGSysDungeon> DataList => _dataList;
+
+    public GameConfig.TB.TbGSysDungeon GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGSysDungeon Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGSysDungeon this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGSysDungeon160001
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGSysDungeon160001> _dataMap;
+    private readonly List<GameConfig.TB.TbGSysDungeon160001> _dataList;
+    
+    public TbGSysDungeon160001(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGSysDungeon160001>();
+        _dataList = new List<GameConfig.TB.TbGSysDungeon160001>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGSysDungeon160001 _v;
+            _v = GameConfig.TB.TbGSysDungeon160001.DeserializeTbGSysDungeon160001(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGSysDungeon160001> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGSysDungeon160001> DataList => _dataList;
+
+    public GameConfig.TB.TbGSysDungeon160001 GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGSysDungeon160001 Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGSysDungeon160001 this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbGSysDungeon160002
+{
+    private readonly Dictionary<int, GameConfig.TB.TbGSysDungeon160002> _dataMap;
+    private readonly List<GameConfig.TB.TbGSysDungeon160002> _dataList;
+    
+    public TbGSysDungeon160002(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbGSysDungeon160002>();
+        _dataList = new List<GameConfig.TB.TbGSysDungeon160002>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbGSysDungeon160002 _v;
+            _v = GameConfig.TB.TbGSysDungeon160002.DeserializeTbGSysDungeon160002(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbGSysDungeon160002> DataMap => _dataMap;
+    public List<GameConfig.TB.TbGSysDungeon160002> DataList => _dataList;
+
+    public GameConfig.TB.TbGSysDungeon160002 GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbGSysDungeon160002 Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbGSysDungeon160002 this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}
+
+namespace GameConfig
+{
+public class TbSServerInfo
+{
+    private readonly Dictionary<int, GameConfig.TB.TbSServerInfo> _dataMap;
+    private readonly List<GameConfig.TB.TbSServerInfo> _dataList;
+    
+    public TbSServerInfo(ByteBuf _buf)
+    {
+        _dataMap = new Dictionary<int, GameConfig.TB.TbSServerInfo>();
+        _dataList = new List<GameConfig.TB.TbSServerInfo>();
+        
+        for(int n = _buf.ReadSize() ; n > 0 ; --n)
+        {
+            GameConfig.TB.TbSServerInfo _v;
+            _v = GameConfig.TB.TbSServerInfo.DeserializeTbSServerInfo(_buf);
+            _dataList.Add(_v);
+            _dataMap.Add(_v.Id, _v);
+        }
+    }
+
+    public Dictionary<int, GameConfig.TB.TbSServerInfo> DataMap => _dataMap;
+    public List<GameConfig.TB.TbSServerInfo> DataList => _dataList;
+
+    public GameConfig.TB.TbSServerInfo GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
+    public GameConfig.TB.TbSServerInfo Get(int key) => _dataMap[key];
+    public GameConfig.TB.TbSServerInfo this[int key] => _dataMap[key];
+
+    public void ResolveRef(GameConfig.Tables tables)
+    {
+        foreach(var _v in _dataList)
+        {
+            _v.ResolveRef(tables);
+        }
+    }
+}
+
+}

@@ -60,7 +60,6 @@ public abstract class JNSyncDefaultService : JNSyncService
     public void Dispose()
     {
         Cleanup();
-        thread?.Abort();
         thread = null;
     }
 
@@ -129,8 +128,9 @@ public abstract class JNSyncDefaultService : JNSyncService
 
         thread = new Thread(() =>
         {
-            // Loops until aborted. Each pass sleeps ms, then queues one step.
-            while (thread.ThreadState != ThreadState.Aborted)
+            // Loops until stopped, that is while it is still the service's thread. Each pass sleeps
+            // ms, then queues one step.
+            while (thread == Thread.CurrentThread)
             {
                 Thread.Sleep(ms);
                 TickTime = ms;
@@ -142,7 +142,6 @@ public abstract class JNSyncDefaultService : JNSyncService
 
     public void TStopExecute()
     {
-        thread?.Abort();
         thread = null;
     }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Entitas;
+using MelveRel.Sync;
 
 namespace MelveRel.Runtime.Sync;
 
@@ -8,6 +10,21 @@ public abstract class JNSyncService : Feature
     protected abstract JNBaseSystem[] AllSystems { get; }
 
     public abstract int DeltaTime { get; }
+
+    /// <summary>
+    /// Every added system that takes part in the sync cycle, in add order.
+    /// </summary>
+    protected readonly List<IJNSyncCycle> _syncSystems = new List<IJNSyncCycle>();
+
+    public override Systems Add(ISystem system)
+    {
+        if (system is IJNSyncCycle syncSystem)
+        {
+            _syncSystems.Add(syncSystem);
+        }
+
+        return base.Add(system);
+    }
 
     /// <summary>
     /// Returns the first system assignable to T, in AllSystems order. Throws

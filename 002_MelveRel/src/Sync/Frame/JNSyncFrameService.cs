@@ -121,7 +121,7 @@ namespace MelveRel.Sync.Frame
 
         /// <summary>
         /// Step delay in ms with the defaults. Up to 4 queued entries gives 33. At 10, count is 6,
-        /// so (16 - 6) / 16 * 33 = 20.6, giving 20. At 20 the delay is 0, and above 24 it is 0 as
+        /// so (16 - 6) / 16 * 33 = 20.6, giving 20. At 20 the delay is 0, and above 20 it is 0 as
         /// well.
         /// </summary>
         public int DyTime()
@@ -135,7 +135,7 @@ namespace MelveRel.Sync.Frame
                 var _count = _nMaxFrameLoopBan - _nMaxFrameBan;
                 var scaleTime = (_count - count) / (float)_count * nSyncTime;
 
-                if (count <= _nMaxFrameLoopBan)
+                if (count <= _count)
                 {
                     nTime = (int)scaleTime;
                 }

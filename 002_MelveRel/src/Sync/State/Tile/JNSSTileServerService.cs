@@ -33,6 +33,7 @@ namespace MelveRel.Sync.State.Tile
         /// </summary>
         public override void Initialize()
         {
+            Debuger.JNTileServerDebuger.Instance.Add(this);
             OnInit();
         }
 

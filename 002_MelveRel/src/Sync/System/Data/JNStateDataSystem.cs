@@ -1,5 +1,3 @@
-using MelveRel.Runtime.Sync.Config;
-using MelveRel.Sync.System.Interface;
 using MelveRel.Sync.State.Tile;
 using MelveRel.Sync.State.Tile.Entity;
 using MelveRel.Sync.System.Data;

@@ -98,7 +98,9 @@ namespace MelveRel.Sync.System.Data {
                     }
                 }
                 if (UBytes.Count > 0) {
-                    OnUByteUpdate(UBytes);
+                    // Own packets update Data only: pushed into the context, they would mark a
+                    // slave's entities for a whole resend again, every tick.
+                    base.OnUByteUpdate(UBytes);
                     OnSendUBytes(UBytes);
                     UBytes.Clear();
                 }

@@ -1,7 +1,6 @@
 using MelveRel.Sync.Entity.Component;
 using MelveRel.Sync.System;
 using MelveRel.Sync.System.Data;
-using MelveRel.Sync.System.ISync;
 
 namespace MelveRel.Sync.State.Tile.Entity.Component
 {
@@ -22,7 +21,7 @@ namespace MelveRel.Sync.State.Tile.Entity.Component
         {
         }
 
-        public void OnTileSlaveExit()
+        public virtual void OnTileSlaveExit()
         {
         }
     }

@@ -1,0 +1,7 @@
+// Stand-in for the FairyGUI UI framework (FairyGUI): the plain class of a button item.
+namespace FairyGUI
+{
+    public class GButton : GComponent
+    {
+    }
+}
