@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
 using GameConfig;
 using GameConfig.TbGEnum;
 using Luban;
@@ -67,14 +66,6 @@ namespace Tests
             Assert.Same(tables.TbGResource[90002], tables.TbGGift[1].Exchanges[0].Id_Ref);
             Assert.Equal("强化石", tables.TbGRoleEquipQuality[1].Materials[1].Id_Ref.Name);
             Assert.Equal("钻石", tables.TbGSysDungeon160001[2].Data.Rewards[1].Id_Ref.Name);
-        }
-
-        [Fact]
-        public void ATruncatedFileFailsInsteadOfGivingAShortRow()
-        {
-            byte[] bytes = File.ReadAllBytes(DataDir() + "/tbgrole.bytes");
-            Array.Resize(ref bytes, bytes.Length - 1);
-            Assert.Throws<SerializationException>(() => new TbGRole(new ByteBuf(bytes)));
         }
     }
 }

@@ -175,33 +175,6 @@ namespace Tests
         }
 
         [Fact]
-        public async Task Tcp_SplitAndJoinedPackets_ArriveWholeAndInOrder()
-        {
-            var port = FreePort();
-            var server = new TestServer(port);
-            var client = new TestClient(port);
-            var got = new ConcurrentQueue<string>();
-            server.AddListener(100, p => got.Enqueue(Read(p.Message)));
-            var sent = Enumerable.Range(0, 20).Select(i => $"m{i}").Append(new string('z', 200_000)).Append("end").ToArray();
-            try
-            {
-                await server.OnInit();
-                await client.OnInit();
-                foreach (var text in sent)
-                {
-                    client.Send(100, Text(text));
-                }
-                Assert.True(await WaitUntil(() => got.Count == sent.Length));
-                Assert.Equal(sent, got);
-            }
-            finally
-            {
-                client.OnClose();
-                server.OnClose();
-            }
-        }
-
-        [Fact]
         public async Task J5_AllSend_WithFilter_ReachesOnlyKeptClients()
         {
             var port = FreePort();

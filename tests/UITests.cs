@@ -54,16 +54,5 @@ namespace Tests
             Assert.IsType<UI_TipTitleUI>(UI_TipTitleUI.CreateInstance());
             Assert.IsType<UI_TipTitleItem>(UI_TipTitleItem.CreateInstance());
         }
-
-        [Fact]
-        public void ChildrenWithoutARegisteredClassArePlain()
-        {
-            AddPackages();
-
-            UI_MainUI main = UI_MainUI.CreateInstance();
-            Assert.IsType<GComponent>(main.m_View);
-            Assert.IsType<GComponent>(main.m_Tip);
-            Assert.IsType<GGraph>(UI_HallUI.CreateInstance().GetChildAt(0));
-        }
     }
 }

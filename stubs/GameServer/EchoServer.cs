@@ -51,11 +51,11 @@ namespace GameServer
             {
                 return;
             }
-            _listener.Close();
             foreach (var socket in _sockets.Keys)
             {
                 socket.Abort();
             }
+            _listener.Close();
         }
 
         public void Dispose()

@@ -2,7 +2,6 @@
 // service is set up with. Plugins and container entries are kept here for the stand-in's
 // clients to read.
 using System;
-using System.Threading.Tasks;
 using TouchSocket.Sockets;
 
 namespace TouchSocket.Core
@@ -68,37 +67,6 @@ namespace TouchSocket.Core
         {
             ((Registrator)registrator).ConsoleLogger = true;
             return registrator;
-        }
-    }
-
-    internal static class EventInvoker
-    {
-        /// <summary>
-        /// Awaits each handler in turn. A handler's exception is printed and does not stop the
-        /// connection or the other handlers.
-        /// </summary>
-        internal static async Task InvokeAsync<TSender, TArgs>(
-            Func<TSender, TArgs, Task> handler, TSender sender, TArgs e)
-        {
-            if (handler == null)
-            {
-                return;
-            }
-            foreach (Func<TSender, TArgs, Task> item in handler.GetInvocationList())
-            {
-                try
-                {
-                    var task = item(sender, e);
-                    if (task != null)
-                    {
-                        await task;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine($"[TouchSocket] handler failed: {ex}");
-                }
-            }
         }
     }
 }

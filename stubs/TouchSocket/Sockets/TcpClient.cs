@@ -101,12 +101,14 @@ namespace TouchSocket.Sockets
         public void Close()
         {
             TcpConnection connection;
+            CancellationTokenSource stop;
             lock (_lock)
             {
                 _closed = true;
-                _stop.Cancel();
+                stop = _stop;
                 connection = _connection;
             }
+            stop.Cancel();
             connection?.Close();
         }
 

@@ -63,12 +63,6 @@ namespace TouchSocket.Sockets
                     throw new InvalidOperationException("The service is already started");
                 }
                 listener = new TcpListener(IPAddress.Loopback, port);
-                if (!OperatingSystem.IsWindows())
-                {
-                    // Connections this service closed wait out TIME_WAIT on its port; without this
-                    // a restart on the same port fails until they are gone.
-                    listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-                }
                 listener.Start();
                 _listener = listener;
             }

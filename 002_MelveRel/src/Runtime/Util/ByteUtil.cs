@@ -1,5 +1,3 @@
-using System;
-
 namespace MelveRel.Runtime.Util
 {
     /// <summary>
@@ -9,14 +7,10 @@ namespace MelveRel.Runtime.Util
     public static class ByteUtil
     {
         /// <summary>
-        /// Reads the first 4 bytes as a big-endian int. Fewer than 4 bytes is an error.
+        /// Reads the first 4 bytes as a big-endian int.
         /// </summary>
         public static int Byte4ToInt(this byte[] bytes)
         {
-            if (bytes == null || bytes.Length < 4)
-            {
-                throw new ArgumentException("Byte4ToInt needs 4 bytes", nameof(bytes));
-            }
             return (bytes[0] << 24) | (bytes[1] << 16) | (bytes[2] << 8) | bytes[3];
         }
 

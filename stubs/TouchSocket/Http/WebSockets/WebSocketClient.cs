@@ -86,6 +86,7 @@ namespace TouchSocket.Http.WebSockets
         {
             ClientWebSocket socket;
             Task receiveLoop;
+            CancellationTokenSource stop;
             lock (_lock)
             {
                 if (_closed)
@@ -93,10 +94,11 @@ namespace TouchSocket.Http.WebSockets
                     return;
                 }
                 _closed = true;
-                _stop.Cancel();
+                stop = _stop;
                 socket = _socket;
                 receiveLoop = _receiveLoop;
             }
+            stop.Cancel();
             if (socket == null)
             {
                 return;
