@@ -18,8 +18,6 @@ namespace Cysharp.Threading.Tasks
             this.task = task;
         }
 
-        public static UniTask CompletedTask => default;
-
         public TaskAwaiter GetAwaiter()
         {
             return (task ?? Task.CompletedTask).GetAwaiter();
@@ -83,11 +81,6 @@ namespace Cysharp.Threading.Tasks
         public bool TrySetResult(T result)
         {
             return _source.TrySetResult(result);
-        }
-
-        public bool TrySetException(Exception exception)
-        {
-            return _source.TrySetException(exception);
         }
     }
 
