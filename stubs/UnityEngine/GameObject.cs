@@ -11,7 +11,6 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
     }
 
     public class GameObject : Object
@@ -26,7 +25,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component
         {
             var component = (T)Activator.CreateInstance(typeof(T), true);
-            component.gameObject = this;
             component.name = name;
             _components.Add(component);
             return component;
