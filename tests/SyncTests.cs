@@ -272,7 +272,11 @@ namespace Tests
         public void J13_FramesApplyInOrder_GapAskedOnceAndFilled_ThenStepped()
         {
             var g = Started(new FrameGame());
-            g.AddFrame(new JNFrameInfo { Index = 0 });
+            var inputs = g.GetSystem<Inputs>();
+            var first = new JNFrameInfo { Index = 0 };
+            first.Inputs.Add(Packet<Move>(inputs, m => m.X = 5, 3));
+            first.Inputs.Add(Packet<Fire>(inputs, f => f.On = true, 4));
+            g.AddFrame(first);
             g.AddFrame(new JNFrameInfo { Index = 2 });
             g.AddFrame(new JNFrameInfo { Index = 3 });
             Assert.Equal(0, g.NLocalFrame);
@@ -292,8 +296,11 @@ namespace Tests
 
             g.MExecute(20);
             Assert.Equal(8, g.NFrameQueue.Count);
+            Assert.Null(inputs.SInput<Move>(3));
             g.MExecute(20);
             Assert.Equal(7, g.NFrameQueue.Count);
+            Assert.Equal(5, ((Move)inputs.SInput<Move>(3)).X);
+            Assert.True(((Fire)inputs.SInput<Fire>(4)).On);
         }
 
         [Fact]

@@ -365,10 +365,11 @@ public class TileSyncTests
         var outside = Put(s.Units.CreateEntity(), 5, 5); // reported once while it starts as host
         var (id, both) = (u.Id, Sorted(new[] { u.Id, shared.Id }));
         shared.IsSyncSlave = true;
+        u.IsSyncMaster = true;
         s.Simulate();
         Assert.Equal(3, sys.All.Last().Count);
         Assert.Equal(new[] { shared.Id }, sys.SlaveSent.Last().Keys);
-        Assert.Empty(sys.MasterSent.Last()); // nothing fills the master channel
+        Assert.Equal(new[] { id }, sys.MasterSent.Last().Keys);
         Assert.Equal(both, Sorted(sys.GetHostDataBytes().Keys));
         Assert.Equal(new[] { id }, sys.GetHostDataBytes(e => e == u).Keys);
         Assert.Equal(At(12, 12), Assert.Single(sys.GetHostDataBytesFilterSlave()).Value);

@@ -4,6 +4,7 @@ using Cysharp.Threading.Tasks;
 using MelveRel.Runtime.Sync;
 using MelveRel.Runtime.Util;
 using MelveRel.Sync.Entity;
+using MelveRel.Sync.System.View;
 using UnityEngine;
 
 namespace MelveRel.Sync.Frame
@@ -216,6 +217,11 @@ namespace MelveRel.Sync.Frame
                 return;
             }
             
+            // The frame's inputs go to the input system, whose sync update in this step decodes them.
+            foreach (var input in frame.Inputs)
+            {
+                GetSystem<JNInputSystem>().Enqueue(input);
+            }
             Simulate();
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
 using MelveRel.Math;
+using MelveRel.Sync.Debuger;
 using MelveRel.Sync.Entity;
 using MelveRel.Sync.Frame.Service;
 using MelveRel.Sync.State.Tile.Entity;
@@ -33,7 +34,7 @@ namespace MelveRel.Sync.State.Tile
         /// </summary>
         public override void Initialize()
         {
-            Debuger.JNTileServerDebuger.Instance.Add(this);
+            JNTileServerDebuger.Instance.Add(this);
             OnInit();
         }
 

@@ -114,6 +114,9 @@ namespace MelveRel.Sync.System.Data {
             foreach (var child in all) {
                 var ca = NodeContext.Query(child.Key);
                 if (IsMaster) {
+                    if (ca != null && ca.IsSyncMaster) {
+                        master[child.Key] = child.Value;
+                    }
                     if (ca != null && ca.IsSyncSlave) {
                         slave[child.Key] = child.Value;
                     }
@@ -123,7 +126,8 @@ namespace MelveRel.Sync.System.Data {
                 }
             }
             // Every packet goes out through OnSendAllData. On a master, packets for entities
-            // flagged IsSyncSlave, and deletes, are also sent on the slave channel.
+            // flagged IsSyncMaster are also sent on the master channel, and packets for entities
+            // flagged IsSyncSlave, and deletes, on the slave channel.
             OnSendAllData(all);
             OnSendMasterData(master);
             OnSendSlaveData(slave);
