@@ -13,9 +13,6 @@ namespace GameServer
 {
     public class EchoServer : IDisposable
     {
-        // A longer message closes the connection rather than being gathered.
-        private const int MaxMessageSize = 64 * 1024 * 1024;
-
         private readonly HttpListener _listener = new HttpListener();
         private readonly ConcurrentDictionary<WebSocket, byte> _sockets = new ConcurrentDictionary<WebSocket, byte>();
         private int _stopped;
@@ -116,11 +113,6 @@ namespace GameServer
                         break;
                     }
                     message.Write(buffer, 0, result.Count);
-                    if (message.Length > MaxMessageSize)
-                    {
-                        await socket.CloseOutputAsync(WebSocketCloseStatus.MessageTooBig, null, CancellationToken.None);
-                        break;
-                    }
                     if (result.EndOfMessage)
                     {
                         if (result.MessageType == WebSocketMessageType.Binary)

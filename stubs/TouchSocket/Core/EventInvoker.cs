@@ -8,8 +8,7 @@ namespace TouchSocket.Core
     internal static class EventInvoker
     {
         /// <summary>
-        /// Awaits each handler in turn. A handler's exception is printed and does not stop the
-        /// connection or the other handlers.
+        /// Awaits the handler. Its exception is printed and does not stop the connection.
         /// </summary>
         internal static async Task InvokeAsync<TSender, TArgs>(
             Func<TSender, TArgs, Task> handler, TSender sender, TArgs e)
@@ -18,20 +17,17 @@ namespace TouchSocket.Core
             {
                 return;
             }
-            foreach (Func<TSender, TArgs, Task> item in handler.GetInvocationList())
+            try
             {
-                try
+                var task = handler(sender, e);
+                if (task != null)
                 {
-                    var task = item(sender, e);
-                    if (task != null)
-                    {
-                        await task;
-                    }
+                    await task;
                 }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine($"[TouchSocket] handler failed: {ex}");
-                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine($"[TouchSocket] handler failed: {ex}");
             }
         }
     }

@@ -4,7 +4,6 @@
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
-using System.IO;
 
 namespace TouchSocket.Core
 {
@@ -29,8 +28,6 @@ namespace TouchSocket.Core
     public class FixedHeaderPackageAdapter : SingleStreamDataHandlingAdapter
     {
         private const int HeaderSize = 4;
-        // A larger header is taken as a broken stream rather than allocated.
-        private const int MaxPackageSize = 64 * 1024 * 1024;
 
         private readonly byte[] _header = new byte[HeaderSize];
         private int _headerCount;
@@ -61,10 +58,6 @@ namespace TouchSocket.Core
                         return;
                     }
                     var length = BinaryPrimitives.ReadInt32LittleEndian(_header);
-                    if (length < 0 || length > MaxPackageSize)
-                    {
-                        throw new InvalidDataException($"Bad packet length {length}");
-                    }
                     _headerCount = 0;
                     _body = new byte[length];
                     _bodyCount = 0;

@@ -27,7 +27,6 @@ namespace TouchSocket.Sockets
         private string _host;
         private int _port;
         private bool _closed;
-        private bool _disposed;
 
         public Func<ITcpClient, ConnectingEventArgs, Task> Connecting { get; set; }
 
@@ -65,18 +64,8 @@ namespace TouchSocket.Sockets
             }
             lock (_lock)
             {
-                ObjectDisposedException.ThrowIf(_disposed, this);
-                if (Online)
-                {
-                    return;
-                }
                 _host = ipHost.Substring(0, colon);
                 _port = port;
-                if (_closed)
-                {
-                    _closed = false;
-                    _stop = new CancellationTokenSource();
-                }
             }
             await ConnectCoreAsync();
         }
@@ -114,10 +103,6 @@ namespace TouchSocket.Sockets
 
         public void Dispose()
         {
-            lock (_lock)
-            {
-                _disposed = true;
-            }
             Close();
         }
 

@@ -23,7 +23,7 @@ namespace TouchSocket.Sockets
             socket.NoDelay = true;
             _socket = socket;
             _stream = new NetworkStream(socket, false);
-            _adapter = adapterFactory?.Invoke();
+            _adapter = adapterFactory();
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace TouchSocket.Sockets
             {
                 throw new InvalidOperationException("The connection is closed");
             }
-            var packet = _adapter != null ? _adapter.Pack(data) : data;
+            var packet = _adapter.Pack(data);
             lock (_sendLock)
             {
                 try
@@ -102,16 +102,7 @@ namespace TouchSocket.Sockets
                         break;
                     }
                     packets.Clear();
-                    if (_adapter != null)
-                    {
-                        _adapter.Input(buffer, 0, count, packets);
-                    }
-                    else
-                    {
-                        var bytes = new byte[count];
-                        Array.Copy(buffer, bytes, count);
-                        packets.Add(new ByteBlock(bytes, count));
-                    }
+                    _adapter.Input(buffer, 0, count, packets);
                     foreach (var packet in packets)
                     {
                         await Received(packet);

@@ -15,8 +15,6 @@ namespace TouchSocket.Http.WebSockets
     {
         private const int ConnectTimeout = 5000;
         private const int CloseTimeout = 1000;
-        // A longer message is taken as a broken stream rather than gathered.
-        private const int MaxMessageSize = 64 * 1024 * 1024;
 
         private readonly object _lock = new object();
         private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
@@ -25,7 +23,6 @@ namespace TouchSocket.Http.WebSockets
         private ClientWebSocket _socket;
         private Task _receiveLoop = Task.CompletedTask;
         private bool _closed;
-        private bool _disposed;
 
         public event Func<WebSocketClient, WSDataFrameEventArgs, Task> Received;
 
@@ -41,19 +38,6 @@ namespace TouchSocket.Http.WebSockets
         /// </summary>
         public void Connect()
         {
-            lock (_lock)
-            {
-                ObjectDisposedException.ThrowIf(_disposed, this);
-                if (_socket != null && _socket.State == WebSocketState.Open)
-                {
-                    return;
-                }
-                if (_closed)
-                {
-                    _closed = false;
-                    _stop = new CancellationTokenSource();
-                }
-            }
             ConnectCoreAsync().GetAwaiter().GetResult();
         }
 
@@ -129,10 +113,6 @@ namespace TouchSocket.Http.WebSockets
 
         public void Dispose()
         {
-            lock (_lock)
-            {
-                _disposed = true;
-            }
             Close();
         }
 
@@ -187,10 +167,6 @@ namespace TouchSocket.Http.WebSockets
                         break;
                     }
                     message.Write(buffer, 0, result.Count);
-                    if (message.Length > MaxMessageSize)
-                    {
-                        throw new InvalidDataException("The message is too long");
-                    }
                     if (result.EndOfMessage)
                     {
                         var payload = message.ToArray();
