@@ -91,6 +91,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ListenersThatRemoveThemselvesWhileDispatchedLetTheOthersRun()
+        {
+            var events = new EventDispatcher();
+            var heard = new List<string>();
+            Action once = null;
+            Action<string> typedOnce = null;
+            once = () => { heard.Add("once"); events.RemoveListener("e", once); };
+            typedOnce = s => { heard.Add("typed once"); events.RemoveListener("e", typedOnce); };
+            events.AddListener("e", once);
+            events.AddListener("e", typedOnce);
+            events.AddListener("e", () => heard.Add("plain"));
+            events.AddListener<string>("e", s => heard.Add("typed " + s));
+
+            for (var i = 0; i < 2; i++)
+            {
+                events.Dispatch("e");
+                events.Dispatch("e", "x");
+            }
+            Assert.Equal(new[] { "once", "plain", "typed once", "typed x", "plain", "typed x" }, heard);
+        }
+
+        [Fact]
         public void TryMainDispatchRunsAtTheNextUpdateAndLogsAThrowingListener()
         {
             var events = new EventDispatcher();

@@ -254,6 +254,7 @@ namespace Tests
             var g = Started(new Game { Views = new SViewSystem[] { view } });
 
             g.TStartExecute(5);
+            g.TStartExecute(5); // a second start replaces the first thread
             Assert.True(Poll(() => view.Executes >= 3, pumpDispatcher: true));
             var thread = g.StepThread;
             if (dispose) g.Dispose(); else g.TStopExecute();
@@ -301,6 +302,28 @@ namespace Tests
             Assert.Equal(7, g.NFrameQueue.Count);
             Assert.Equal(5, ((Move)inputs.SInput<Move>(3)).X);
             Assert.True(((Fire)inputs.SInput<Fire>(4)).On);
+        }
+
+        class FailingFrameGame : FrameGame
+        {
+            protected override async UniTask<JNFrameInfos> OnServerData(int start, int end)
+            {
+                lock (Asks) Asks.Add((start, end));
+                throw new InvalidOperationException("server unreachable");
+            }
+        }
+
+        [Fact]
+        public void GapRequest_AfterAFailedAnswer_TheNextGapAsksAgain()
+        {
+            var g = Started(new FailingFrameGame());
+            g.AddFrame(new JNFrameInfo { Index = 1 });
+            Assert.True(Poll(() =>
+            {
+                g.AddFrame(new JNFrameInfo { Index = 2 });
+                lock (g.Asks) return g.Asks.Count >= 2;
+            }));
+            Assert.Equal((-1, 0), g.Asks[1]);
         }
 
         [Fact]

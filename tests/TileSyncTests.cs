@@ -10,6 +10,7 @@ using MelveRel.Math;
 using MelveRel.Runtime.Sync;
 using MelveRel.Runtime.Util.Types;
 using MelveRel.Sync.Debuger;
+using MelveRel.Sync.Entity;
 using MelveRel.Sync.Frame.Entity.Components;
 using MelveRel.Sync.State;
 using MelveRel.Sync.State.Tile;
@@ -88,6 +89,7 @@ public class TileSyncTests
     }
 
     public class StateServer(params SDataSystemBase[] data) : JNSStateServerService { public override SDataSystemBase[] NewDataSystems() => data; }
+    public class WorldServer(params SDataSystemBase[] data) : StateServer(data) { public override JNContexts CreateContexts() => new World(); }
     public class StateClient(params SDataSystemBase[] data) : JNSStateClientService { public override SDataSystemBase[] NewDataSystems() => data; }
 
     // A whole state is raw x, z; a difference is the new state behind a flag byte.
@@ -327,6 +329,16 @@ public class TileSyncTests
         var own = Put(slave.Units.CreateEntity(), 35, 35);
         slave.Units.TileSyncCreate(7);
         Assert.Equal(Sorted(new[] { own.Id, 7UL }), Sorted(slaveSys.GetLatest().Keys));
+    }
+
+    [Fact]
+    public void OutsideTileSyncEveryEntityIsHostAndReported()
+    {
+        var sys = new SpotSystem();
+        var s = Start(new WorldServer(sys));
+        var u = Put(((World)s.Contexts).Units.CreateEntity(), 35, 35);
+        s.Simulate();
+        Assert.Equal(At(35, 35), Assert.Single(sys.All).Single(kv => kv.Key == u.Id).Value);
     }
 
     [Fact]

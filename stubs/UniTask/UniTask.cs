@@ -97,7 +97,16 @@ namespace Cysharp.Threading.Tasks
         /// </summary>
         public static void Forget(this UniTask task)
         {
-            task.AsTask().ContinueWith(t => UnityEngine.Debug.LogError(t.Exception?.GetBaseException()),
+            task.Forget(e => UnityEngine.Debug.LogError(e));
+        }
+
+        /// <summary>
+        /// Runs the task without awaiting it and hands a failure to exceptionHandler. There is no
+        /// engine main thread here, so the handler runs where the task ends.
+        /// </summary>
+        public static void Forget(this UniTask task, Action<Exception> exceptionHandler, bool handleExceptionOnMainThread = true)
+        {
+            task.AsTask().ContinueWith(t => exceptionHandler(t.Exception.GetBaseException()),
                 TaskContinuationOptions.OnlyOnFaulted);
         }
 

@@ -196,7 +196,9 @@ namespace MelveRel.Network
             var bytes = JNetParam.Build(id, hId).SetData(data).Encrypt();
             SendBytes(bytes);
             //返回超时时间，超过时间则返回
-            return (await UniTask.WhenAny(_callback[id].Task, UniTask.Delay(timeout))).result;
+            var result = (await UniTask.WhenAny(_callback[id].Task, UniTask.Delay(timeout))).result;
+            _callback.Remove(id);
+            return result;
         }
         /// <summary>
         /// The base does nothing. Subclasses put the bytes on their connection.
@@ -375,8 +377,8 @@ namespace MelveRel.Network
         }
         public override void OnClose()
         {
-            tcpClient.Close();
-            tcpClient.Dispose();
+            tcpClient?.Close();
+            tcpClient?.Dispose();
             Debug.Log("[JNTCPClient] 关闭对象");
             base.OnClose();
         }
@@ -480,7 +482,7 @@ namespace MelveRel.Network
         public override void OnClose()
         {
             base.OnClose();
-            service.Stop();
+            service?.Stop();
         }
         protected virtual async UniTask<int> GetPort()
         {

@@ -49,7 +49,7 @@ namespace MelveRel.Util{
         public void Dispatch<T>(string eventId, T args) {
             if (EventHandlers.ContainsKey(eventId)) {
                 if(EventHandlers[eventId] != null) {
-                    foreach (var listener in EventHandlers[eventId]) {
+                    foreach (var listener in EventHandlers[eventId].ToArray()) {
                         if(listener.Method.GetParameters().Length == 1 ){
                             if(listener.Method.GetParameters()[0].ParameterType == typeof(T)) {
                                 ((System.Action<T>)listener)(args);
@@ -66,7 +66,7 @@ namespace MelveRel.Util{
         public void Dispatch(string eventId) {
             if (EventHandlers.ContainsKey(eventId)) {
                 if(EventHandlers[eventId] != null) {
-                    foreach (var listener in EventHandlers[eventId]) {
+                    foreach (var listener in EventHandlers[eventId].ToArray()) {
                         if(listener.Method.GetParameters().Length == 0 ){
                             ((System.Action)listener)();
                         }

@@ -174,8 +174,9 @@ namespace MelveRel.Sync.Frame
                 else
                 {
                     // A gap requests frames from the server starting at _nLocalFrame. Only one
-                    // request is in flight at a time, and its results are fed back through
-                    // AddFrame.
+                    // request is in flight at a time, and its results past the last applied frame
+                    // are fed back through AddFrame. A failed request is logged and lets the next
+                    // gap ask again.
                     if (_isRequestServerData == false)
                     {
                         _isRequestServerData = true;
@@ -183,13 +184,17 @@ namespace MelveRel.Sync.Frame
                         {
                             foreach (var info in infos.Frames)
                             {
-                                if (info.Index >= _nLocalFrame )
+                                if (info.Index > _nLocalFrame )
                                 {
                                     AddFrame(info,false);
                                 }
                             }
                             _isRequestServerData = false;
-                        }).Forget();
+                        }).Forget(e =>
+                        {
+                            _isRequestServerData = false;
+                            Debug.LogError(e.Message);
+                        });
                     }
                     return;
                 }

@@ -36,16 +36,17 @@ namespace MelveRel.Sync.System.Data {
         }
 
         /// <summary>
-        /// A master reports only the entities it hosts, while a slave reports every entity in its
-        /// context. Each item takes its Id from the bound entity.
+        /// A master, or a server outside tile sync (where every entity is host), reports only the
+        /// entities it hosts, while a slave reports every entity in its context. Each item takes its
+        /// Id from the bound entity.
         /// </summary>
         public override ConcurrentDictionary<ulong, T> GetLatest(){
             var da = new ConcurrentDictionary<ulong, T>();
             E[] hentity =  null;
-            if (IsMaster) {
+            if (!IsSlave) {
                 hentity = NodeContext.GetHostEntities();
             }
-            else if (IsSlave) {
+            else {
                 hentity = NodeContext.GetEntities();            
             }
             foreach (var child in hentity) {
