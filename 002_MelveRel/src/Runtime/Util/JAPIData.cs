@@ -1,0 +1,7 @@
+namespace MelveRel.Runtime.Util
+{
+    public class JAPIData<T>
+    {
+        public T Data;
+    }
+}
