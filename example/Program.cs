@@ -28,13 +28,13 @@ public static class Program
         var uiDir = args.Length > 1 ? args[1] : "001_GameConfig/UI";
         var port = args.Length > 2 ? int.Parse(args[2]) : 9001;
 
-        // J1: configuration
+        // Configuration
         var tables = new Tables(name => new ByteBuf(File.ReadAllBytes(dataDir + "/" + name + ".bytes")));
         Console.WriteLine("[config] " + tables.TbGGlobal.DataList[0]);
         Console.WriteLine("[config] " + tables.TbGRole.DataList[0]);
         Console.WriteLine("[config] " + tables.TbGGift.DataList[0]);
 
-        // J2: UI
+        // UI
         UIPackage.AddPackage(uiDir + "/Common");
         UIPackage.AddPackage(uiDir + "/Hall");
         UIPackage.AddPackage(uiDir + "/MainUI");
@@ -47,7 +47,7 @@ public static class Program
         var start = (UI_ButtonDefault)hallUI.m_StartSeason;
         Console.WriteLine($"[ui] {hallUI.GetType().Name}: m_StartSeason={start.GetType().Name} (m_bg={start.m_bg.name}, m_name={start.m_name.name})");
 
-        // J5, J6, J9: network systems started through JNetGame
+        // Network systems started through JNetGame
         var server = new ExampleServer(port);
         var client = new ExampleClient(port);
         var received = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -69,7 +69,7 @@ public static class Program
         var reply = await client.SendCallback(102, new StringValue { Value = "ping" }, 5000);
         Console.WriteLine("[client] callback: " + (reply == null ? "timeout" : StringValue.Parser.ParseFrom(reply).Value));
 
-        // J12, J14: a state-sync service stepped by the host, the dispatcher updated each frame
+        // A state-sync service stepped by the host, the dispatcher updated each frame
         var service = new ExampleStateService();
         service.Initialize();
         UnityEngine.Time.deltaTime = 0.04f;

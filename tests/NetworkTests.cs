@@ -19,7 +19,7 @@ using StringValue = Google.Protobuf.WellKnownTypes.StringValue;
 namespace Tests
 {
     /// <summary>
-    /// Networking (J4-J8) on loopback, on free ports chosen here through the GetPort, GetEndPoint
+    /// Networking on loopback, on free ports chosen here through the GetPort, GetEndPoint
     /// and GetUrl overrides.
     /// </summary>
     public class NetworkTests
@@ -88,7 +88,7 @@ namespace Tests
         private static string Read(byte[] bytes) => StringValue.Parser.ParseFrom(bytes).Value;
 
         [Fact]
-        public void J4_EncryptThenParse_GivesBackIdHIdAndBody()
+        public void EncryptThenParse_GivesBackIdHIdAndBody()
         {
             var data = JNetParam.Build(7, 300).SetData(Text("hello")).Encrypt().Parse();
             Assert.Equal(7, data.ID);
@@ -127,7 +127,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task J5_J6_ConnectMessagesCallbacksAndDisconnect()
+        public async Task ConnectMessagesCallbacksAndDisconnect()
         {
             var port = FreePort();
             var server = new TestServer(port);
@@ -175,7 +175,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task J5_AllSend_WithFilter_ReachesOnlyKeptClients()
+        public async Task AllSend_WithFilter_ReachesOnlyKeptClients()
         {
             var port = FreePort();
             var server = new TestServer(port);
@@ -212,7 +212,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task J6_Client_DropsSendsWhileOffline_AndReconnectsAfterServerRestarts()
+        public async Task Client_DropsSendsWhileOffline_AndReconnectsAfterServerRestarts()
         {
             var port = FreePort();
             var first = new TestServer(port);
@@ -249,7 +249,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task J7_Socket_GetsBackWhatItSentThroughGameServer()
+        public async Task Socket_GetsBackWhatItSentThroughGameServer()
         {
             using var server = new EchoServer(FreePort());
             server.Start();
@@ -271,7 +271,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task J8_Group_HearsEveryClient_AndFilteredSendReachesKeptOnes()
+        public async Task Group_HearsEveryClient_AndFilteredSendReachesKeptOnes()
         {
             var port = FreePort();
             var server = new TestServer(port);

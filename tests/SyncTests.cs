@@ -24,7 +24,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Sync framework jobs J11-J14, J19-J21. One collection: the main-thread dispatcher is a
+    // The sync framework. One collection: the main-thread dispatcher is a
     // process-wide singleton, so these tests check only their own effects on it.
     [Collection("Main-thread dispatcher")]
     public class SyncTests
@@ -154,10 +154,10 @@ namespace Tests
             return packet;
         }
 
-        // ---- J11 entities and components ----
+        // ---- entities and components ----
 
         [Fact]
-        public void J11_CreateEntity_QueryAndComponentLifecycle()
+        public void CreateEntity_QueryAndComponentLifecycle()
         {
             var g = Started(new Game());
             var units = g.Contexts.GetContext<Units>();
@@ -209,10 +209,10 @@ namespace Tests
             Assert.Equal(new[] { "start:True", "update:10", "destroy:True" }, pa.Log);
         }
 
-        // ---- J12 sync service ----
+        // ---- sync service ----
 
         [Fact]
-        public void J12_InitializeOrdersSystems_SimulateUpdatesSystemsThenContexts()
+        public void InitializeOrdersSystems_SimulateUpdatesSystemsThenContexts()
         {
             var log = new List<string>();
             var view = new ViewSys { Update = () => log.Add("view") };
@@ -267,10 +267,10 @@ namespace Tests
             Assert.Equal(executes, view.Executes);
         }
 
-        // ---- J13 frame sync ----
+        // ---- frame sync ----
 
         [Fact]
-        public void J13_FramesApplyInOrder_GapAskedOnceAndFilled_ThenStepped()
+        public void FramesApplyInOrder_GapAskedOnceAndFilled_ThenStepped()
         {
             var g = Started(new FrameGame());
             var inputs = g.GetSystem<Inputs>();
@@ -387,10 +387,10 @@ namespace Tests
             Assert.Equal(2, Assert.Single(Assert.Single(g.Sent).Inputs).NId);
         }
 
-        // ---- J14 state sync ----
+        // ---- state sync ----
 
         [Fact]
-        public void J14_StateServices_OneSimulatePer66ms_KeepingRemainder()
+        public void StateServices_OneSimulatePer66ms_KeepingRemainder()
         {
             foreach (var s in new JNSyncDefaultService[] { new JNSStateClientService(), new JNSStateServerService() })
             {
@@ -405,10 +405,10 @@ namespace Tests
             }
         }
 
-        // ---- J19 inputs ----
+        // ---- inputs ----
 
         [Fact]
-        public void J19_InputDequeueEnqueueThenSInputAfterSyncUpdate()
+        public void InputDequeueEnqueueThenSInputAfterSyncUpdate()
         {
             var g = Started(new Game { Logics = new SLogicSystem[] { new Inputs() } });
             var inputs = g.GetSystem<Inputs>();
@@ -448,10 +448,10 @@ namespace Tests
             Assert.Null(inputs.SInputOne<Fire>());
         }
 
-        // ---- J20 random and ids ----
+        // ---- random and ids ----
 
         [Fact]
-        public void J20_SameSeedDrawsSameSequence_InRange()
+        public void SameSeedDrawsSameSequence_InRange()
         {
             static long[] Draw(JNRandomSystem r) =>
                 Enumerable.Range(0, 50).SelectMany(_ => new[] { r.Float().rawValue, r.Int(10, 5) }).ToArray();
@@ -474,10 +474,10 @@ namespace Tests
             Assert.Equal(102UL, r.NextId());
         }
 
-        // ---- J21 view mirroring ----
+        // ---- view mirroring ----
 
         [Fact]
-        public void J21_ViewsFollowTheData()
+        public void ViewsFollowTheData()
         {
             var v = new ItemViews();
             string Step(params ulong[] ids)

@@ -26,7 +26,7 @@ using Kind = MelveRel.Sync.System.Data.SStateDataEnum;
 
 namespace Tests;
 
-// J15-J18 on 3x3 tiles of size 10: tile 5 spans x and z from 10 to 20, tile 6 x from 20 to 30.
+// Tile sync on 3x3 tiles of size 10: tile 5 spans x and z from 10 to 20, tile 6 x from 20 to 30.
 public class TileSyncTests
 {
     public static readonly int[][] Grid = { new[] { 1, 2, 3 }, new[] { 4, 5, 6 }, new[] { 7, 8, 9 } };
@@ -104,7 +104,7 @@ public class TileSyncTests
         public override void UByte(byte[] b) { X = BitConverter.ToInt64(b, b.Length % 2); Z = BitConverter.ToInt64(b, b.Length - 8); }
     }
 
-    // J17 replicates Spots too, with a value in X.
+    // Spots are replicated too, with a value in X.
     public class Spots(Kind kind) : SStateDataSystem<Spot>(kind)
     {
         public Dictionary<ulong, int> Source = new();
@@ -143,7 +143,6 @@ public class TileSyncTests
     static T Start<T>(T s) where T : JNSyncDefaultService { s.Initialize(); return s; }
     static (TileServer, SpotSystem) Tile(TileMasterSlaveEnum role) { var d = new SpotSystem(); return (Start(new TileServer(5, role, 1, d)), d); }
 
-    // J15
     [Fact]
     public void TileServerTakesItsTileBoundsAndIdBlock()
     {
@@ -205,7 +204,6 @@ public class TileSyncTests
         Assert.Equal(new[] { 2 }, c.Shown);
     }
 
-    // J16
     [Fact]
     public void EntityIsHostAndSimulatesWhileInsideTheBounds()
     {
@@ -241,7 +239,6 @@ public class TileSyncTests
         Assert.Empty(mirrored.Probe.Events);
     }
 
-    // J17
     [Fact]
     public void ServerDiffsItsStateIntoPacketsThatAClientApplies()
     {
@@ -289,7 +286,6 @@ public class TileSyncTests
         Assert.Equal(sys.Source, Values(sys.Data));
     }
 
-    // J18
     [Fact]
     public void MasterPacketsCreateMoveAndDestroyEntitiesOnASlave()
     {
@@ -398,7 +394,7 @@ public class TileSyncTests
 [CollectionDefinition("Tile gizmos", DisableParallelization = true)]
 public class TileGizmoCollection { }
 
-// J22: the debugger and the Console are process-wide, so this runs alone.
+// The debugger and the Console are process-wide, so this runs alone.
 [Collection("Tile gizmos")]
 public class TileGizmoTests
 {
