@@ -163,7 +163,7 @@ namespace MelveRel.Network
         {
             client = new WebSocketClient();
             await client.SetupAsync(new TouchSocketConfig()
-              .SetRemoteIPHost((await GetUrl()))
+              .SetRemoteIPHost(await GetUrl())
               .ConfigurePlugins(a =>
               {
                   // Reconnection retries without limit, one second apart.
@@ -222,12 +222,12 @@ namespace MelveRel.Network
             tcpClient.Connected = OnConnected;
             tcpClient.Disconnected = OnDisconnected;
             tcpClient.Received = OnReceived;
-            await tcpClient.ConnectAsync((await GetEndPoint()));
+            await tcpClient.ConnectAsync(await GetEndPoint());
         }
         private async Task OnConnecting(ITcpClient client, ConnectingEventArgs e)
         {
             // The endpoint is resolved again here only for the log line.
-            var endPoint = (await GetEndPoint());
+            var endPoint = await GetEndPoint();
             Debug.Log($"[JNTCPClient] 开始连接服务器 {endPoint}");
         }
         private Task OnConnected(ITcpClient client, ConnectedEventArgs e)
@@ -312,7 +312,7 @@ namespace MelveRel.Network
             service.Disconnected = OnDisconnected;
             service.Received = OnReceived;
             Debug.Log("[JNTCPServer] 启动服务端中");
-            await service.StartAsync((_port = await GetPort()));  // 启动服务器
+            await service.StartAsync(_port = await GetPort());  // 启动服务器
             Debug.Log("[JNTCPServer] 启动服务端成功");
         }
         /// <summary>

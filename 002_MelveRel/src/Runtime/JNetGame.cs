@@ -1,16 +1,17 @@
 using Cysharp.Threading.Tasks;
+using MelveRel.Runtime.System;
 using MelveRel.Runtime.Util;
 
 namespace MelveRel.Runtime
 {
     public class JNetGame : SingletonScene<JNetGame>
     {
-        MelveRel.Runtime.System.SystemBase[] _systems;
+        SystemBase[] _systems;
         /// <summary>
         /// Systems are initialised one at a time in array order, each awaited before the next. Null
         /// entries are skipped.
         /// </summary>
-        public async UniTask Init(MelveRel.Runtime.System.SystemBase[] systems)
+        public async UniTask Init(SystemBase[] systems)
         {
             _systems = systems;
             foreach (var system in _systems)

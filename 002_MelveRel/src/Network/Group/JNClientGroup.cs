@@ -1,4 +1,5 @@
 using Google.Protobuf;
+using MelveRel.Runtime.System;
 using MelveRel.Util;
 using System;
 using System.Collections.Generic;
@@ -7,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace MelveRel.Network.Group
 {
-    public class JNClientGroup<T> : MelveRel.Runtime.System.SystemBase where T : JNClientBase
+    public class JNClientGroup<T> : SystemBase where T : JNClientBase
     {
         public List<T> group = new List<T>();
         protected EventDispatcher _event = new EventDispatcher();

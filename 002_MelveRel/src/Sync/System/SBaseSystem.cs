@@ -1,6 +1,7 @@
 using Entitas;
 using MelveRel.Runtime.Sync;
 using MelveRel.Sync.Entity;
+using MelveRel.Sync.Frame.Service;
 
 namespace MelveRel.Sync.System {
     public class SBaseSystem : JNBaseSystem {
@@ -16,12 +17,12 @@ namespace MelveRel.Sync.System {
         /// looking itself up.
         /// </summary>
         public virtual void OnSyncStart() {
-            MelveRel.Sync.Frame.Service.JNRandomSystem random;
-            if (this is MelveRel.Sync.Frame.Service.JNRandomSystem) {
-                random = (MelveRel.Sync.Frame.Service.JNRandomSystem)this;
+            JNRandomSystem random;
+            if (this is JNRandomSystem self) {
+                random = self;
             }
             else {
-                random = GetSystem<MelveRel.Sync.Frame.Service.JNRandomSystem>();
+                random = GetSystem<JNRandomSystem>();
             }
             _id = random.NextId();
         }

@@ -46,8 +46,7 @@ namespace MelveRel.Sync.State.Tile
         {
             try
             {
-                var tid = await FetchTileId();
-                TID = tid;
+                TID = await FetchTileId();
                 UpdateContains();
                 base.Initialize();
             }

@@ -84,8 +84,8 @@ namespace MelveRel.Sync.System.Data {
         
         public SStateDataEnum Type;
         
-        protected global::System.Collections.Generic.Dictionary<ulong, byte[]> UBytes = new global::System.Collections.Generic.Dictionary<ulong, byte[]>();
-        protected global::System.Collections.Generic.Queue<global::System.Collections.Generic.Dictionary<ulong, byte[]>> WaitUBytes = new global::System.Collections.Generic.Queue<global::System.Collections.Generic.Dictionary<ulong, byte[]>>();
+        protected Dictionary<ulong, byte[]> UBytes = new Dictionary<ulong, byte[]>();
+        protected Queue<Dictionary<ulong, byte[]>> WaitUBytes = new Queue<Dictionary<ulong, byte[]>>();
         public bool isServer => Type == SStateDataEnum.ServerClient || Type == SStateDataEnum.Server;
         public bool isClient => Type == SStateDataEnum.ServerClient || Type == SStateDataEnum.Client;
 
@@ -130,7 +130,7 @@ namespace MelveRel.Sync.System.Data {
         /// With isUpdate the packet is applied at once on the caller's thread. Otherwise it waits
         /// for the next OnSyncUpdate. Null is logged and dropped.
         /// </summary>
-        public void OnInsertUBytes(global::System.Collections.Generic.Dictionary<ulong, byte[]> bytes,bool isUpdate = false){
+        public void OnInsertUBytes(Dictionary<ulong, byte[]> bytes,bool isUpdate = false){
             if (bytes != null) {
                 if (isUpdate) {
                     OnUByteUpdate(bytes);
@@ -144,15 +144,15 @@ namespace MelveRel.Sync.System.Data {
             }
         }
 
-        public global::System.Collections.Generic.Dictionary<ulong, byte[]> GetDataBytes() {
-            global::System.Collections.Generic.Dictionary<ulong, byte[]> data = new global::System.Collections.Generic.Dictionary<ulong, byte[]>();
+        public Dictionary<ulong, byte[]> GetDataBytes() {
+            Dictionary<ulong, byte[]> data = new Dictionary<ulong, byte[]>();
             foreach (var child in Data) {
                 data[child.Key] = child.Value.GetByte();
             }
             return data;
         }
         
-        public virtual void OnUByteUpdate(global::System.Collections.Generic.Dictionary<ulong, byte[]> bytes) {
+        public virtual void OnUByteUpdate(Dictionary<ulong, byte[]> bytes) {
             if (bytes == null) {
                 return;
             }
@@ -200,6 +200,6 @@ namespace MelveRel.Sync.System.Data {
             return ca;
         }
     
-        public abstract void OnSendUBytes(global::System.Collections.Generic.Dictionary<ulong, byte[]> bytes);
+        public abstract void OnSendUBytes(Dictionary<ulong, byte[]> bytes);
     }
 }

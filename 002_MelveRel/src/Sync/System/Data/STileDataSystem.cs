@@ -109,10 +109,9 @@ namespace MelveRel.Sync.System.Data {
         }
         
         public override void OnSendUBytes(Dictionary<ulong, byte[]> bytes) {
-            Dictionary<ulong, byte[]> all = bytes;
             Dictionary<ulong, byte[]> master = new Dictionary<ulong, byte[]>();
             Dictionary<ulong, byte[]> slave = new Dictionary<ulong, byte[]>();
-            foreach (var child in all) {
+            foreach (var child in bytes) {
                 var ca = NodeContext.Query(child.Key);
                 if (IsMaster) {
                     if (ca != null && ca.IsSyncMaster) {
@@ -129,7 +128,7 @@ namespace MelveRel.Sync.System.Data {
             // Every packet goes out through OnSendAllData. On a master, packets for entities
             // flagged IsSyncMaster are also sent on the master channel, and packets for entities
             // flagged IsSyncSlave, and deletes, on the slave channel.
-            OnSendAllData(all);
+            OnSendAllData(bytes);
             OnSendMasterData(master);
             OnSendSlaveData(slave);
         }
