@@ -183,18 +183,18 @@ namespace MelveRel.Sync.System.Data {
             }
         }
         public override void Update(T data) {
-            var entitas = NodeContext.Query( data.Id);
+            var entity = NodeContext.Query( data.Id);
             // A master emits state only for entities it hosts, and data for other entities is
             // ignored here.
-            if (IsMaster && (entitas == null || !entitas.IsHost)) {
+            if (IsMaster && (entity == null || !entity.IsHost)) {
                 return;
             }
             base.Update(data);
         }
 
         public override void Add(T data) {
-            var entitas = NodeContext.Query( data.Id);
-            if (IsMaster && (entitas == null || !entitas.IsHost)) {
+            var entity = NodeContext.Query( data.Id);
+            if (IsMaster && (entity == null || !entity.IsHost)) {
                 return;
             }
             base.Add(data);
