@@ -57,12 +57,12 @@ namespace MelveRel.Sync.Entity
                                                 typeof(T).Name + " was found.");
         }
         
-        public void InitReference(JNSyncService data)
+        public void InitReference(JNSyncService sync)
         {
-            Sync = data;
+            Sync = sync;
             foreach (var context in allContexts)
             {
-                (context as IJNContext)?.InitReference(data);
+                (context as IJNContext)?.InitReference(sync);
             }
         } 
     }

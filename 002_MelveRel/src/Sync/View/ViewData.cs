@@ -27,11 +27,11 @@ namespace MelveRel.Sync.View {
             // Frame stamp. Any view whose stamp still differs after the loop had no matching data
             // this frame.
             Update++;
-            var dt = GetData();
+            var data = GetData();
             // The sweep runs only on a count mismatch or a new id. With 3 items matching 3
             // existing views, none can be stale and the sweep is skipped.
-            var removeChange = dt.Length != views.Count;
-            foreach (var child in dt) {
+            var removeChange = data.Length != views.Count;
+            foreach (var child in data) {
                 if (!views.TryGetValue(child.Id, out var viewObject)) {
                     removeChange = true;
                     viewObject = new ViewGameObject(){Data = NewView(child)};

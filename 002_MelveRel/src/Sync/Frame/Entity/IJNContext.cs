@@ -11,7 +11,7 @@ namespace MelveRel.Sync.Frame.Entity
     public interface IJNContext : IJNSyncCycle
     {
         JNSyncService GetSync();
-        void InitReference(JNSyncService data);
+        void InitReference(JNSyncService sync);
         void AddEntity(ulong id, JNEntity entity);
         void RemoveEntity(ulong id);
         void DelayDestroy();

@@ -68,9 +68,9 @@ namespace MelveRel.Sync.Frame.Entity
             return Sync;
         }
 
-        public void InitReference(JNSyncService data)
+        public void InitReference(JNSyncService sync)
         {
-            Sync = data;
+            Sync = sync;
         }
 
         /// <summary>
