@@ -12,8 +12,8 @@ namespace Common
 	{
 		public static void BindAll()
 		{
-			UIObjectFactory.SetPackageItemExtension("ui://k5vyqumw125l34", typeof(UI_TipTitleUI));
-			UIObjectFactory.SetPackageItemExtension("ui://k5vyqumw125l35", typeof(UI_TipTitleItem));
+			UIObjectFactory.SetPackageItemExtension(UI_TipTitleUI.URL, typeof(UI_TipTitleUI));
+			UIObjectFactory.SetPackageItemExtension(UI_TipTitleItem.URL, typeof(UI_TipTitleItem));
 			UIObjectFactory.SetPackageItemExtension(UI_ButtonDefault.URL, typeof(UI_ButtonDefault));
 		}
 	}
